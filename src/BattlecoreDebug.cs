@@ -222,6 +222,18 @@ namespace ZalviDor.BattleCore
 			ApplyGameParam(System.Text.Encoding.UTF8.GetBytes(param_data));
 		}
 
+		public static unsafe void ApplyGameParam(byte[] param_data)
+		{
+			ApplyGameParamArg param;
+			fixed (byte* data = param_data)
+			{
+				param.ptr = new IntPtr(data);
+				param.length = param_data.Length;
+				void* temp = &param;
+				Engine.SendEvent(Type.ApplyGameParam, new IntPtr(temp), (uint)sizeof(ApplyGameParamArg));
+			}
+		}
+
 		public static void SetPause(bool pause_f)
 		{
 			// The pause flag is carried in the pointer value (1 or 0) with size 0, not as a

@@ -3,6 +3,15 @@ using System.Runtime.InteropServices;
 
 namespace ZalviDor.BattleCore
 {
+	// プレイ情報（エンジンが書き込む）
+	[StructLayout(LayoutKind.Sequential)]
+	public struct GamePlayLog
+	{
+		public int round_num;			// 戦ったラウンド数
+		public int winner_player_no;	// 勝者
+		public float play_second;		// プレイ秒数
+	}
+
 	///////////////////////////////////////////////////////////
 	// ゲーム状態系のインターフェース
 	///////////////////////////////////////////////////////////
@@ -77,6 +86,14 @@ namespace ZalviDor.BattleCore
 		/// Field order and types must match the native struct exactly: a pointer, then two 32-bit
 		/// floats. Reordering or retyping a field shifts every later field in the copy.
 		/// </summary>
+		// カメラアニメーション情報
+		public struct AnimationCameraInfo
+		{
+			public string animation_name;
+			public float animation_frame;
+			public float animation_frame_max;
+		}
+
 		[StructLayout(LayoutKind.Sequential)]
 		public struct AnimationCameraInfo_internal
 		{

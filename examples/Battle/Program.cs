@@ -1,0 +1,39 @@
+using System;
+using ZalviDor.BattleCore;
+
+// ゲームと同じ順でライブラリを使う短いサンプル（エンジンは stubs/BattleCore のスタンドイン）
+class Program
+{
+	static EngineEvent.SetPlayerCharacterArg Fighter(int player_no, string name, int chara_id)
+	{
+		var arg = new EngineEvent.SetPlayerCharacterArg
+		{
+			player_no = player_no, chara_id = chara_id, name = name, level = 10,
+			life = 1000, life_max = 1000, usable_card_num = 3,
+		};
+		arg.card_info = new[]
+		{
+			new EngineEvent.DeckCardInfo { card_id = 101, mothead_name = "waza_punch", cool_time = 3, damage = 120 },
+			new EngineEvent.DeckCardInfo { card_id = 102, mothead_name = "waza_kick", cool_time = 5, damage = 200 },
+		};
+		return arg;
+	}
+
+	static void Main()
+	{
+		Engine.Create();
+		EngineEvent.ApplyGameParam("win_round_count_max=2\nspecial_attack_point_max=300\n");
+		EngineEvent.SetGameEnv(0, 5, (GameMainRule)0, (GameSubRule)0);
+		var p0 = Fighter(0, "Alice", 1);
+		var p1 = Fighter(1, "Bob", 2);
+		EngineEvent.SetPlayerCharacter(ref p0);
+		EngineEvent.SetPlayerCharacter(ref p1);
+
+		int frames = 0;
+		while (Engine.Tick(1f / 60, false) && frames < 60) frames++;
+		Console.WriteLine("frames ticked: {0}, tick time: {1:0.0000}s, engine memory: {2} bytes",
+			frames, Engine.GetTickTime(), Engine.GetUsedMemorySize());
+
+		Engine.Delete();
+	}
+}
