@@ -29,10 +29,25 @@ class Program
 		EngineEvent.SetPlayerCharacter(ref p0);
 		EngineEvent.SetPlayerCharacter(ref p1);
 
+		EngineEvent.SetStage(1, 0);
+		EngineEvent.StartLoadMothead();
+
+		// 時間切れまで進める
 		int frames = 0;
-		while (Engine.Tick(1f / 60, false) && frames < 60) frames++;
-		Console.WriteLine("frames ticked: {0}, tick time: {1:0.0000}s, engine memory: {2} bytes",
-			frames, Engine.GetTickTime(), Engine.GetUsedMemorySize());
+		while (Engine.Tick(1f / 60, false)) frames++;
+		Console.WriteLine("round {0}: {1} frames ticked, time left {2}, winner player {3}",
+			GameInfoInterface.GetRoundNo(), frames, GameInfoInterface.GetBattleTime(), GameInfoInterface.GetWinnerPlayerNo());
+
+		// 次のラウンドは途中でギブアップ
+		EngineEvent.GoNextRound();
+		EngineEvent.FinishMakuai();
+		for (int i = 0; i < 30; i++) Engine.Tick(1f / 60, false);
+		EngineEvent.RequestGiveUp();
+		GamePlayLog log;
+		GameInfoInterface.GetGamePlayLog(out log);
+		Console.WriteLine("round {0}: given up with {1:0.0}s left, winner player {2}; {3} rounds in {4:0.0}s",
+			GameInfoInterface.GetRoundNo(), GameInfoInterface.GetBattleTime(), GameInfoInterface.GetWinnerPlayerNo(),
+			log.round_num, log.play_second);
 
 		Engine.Delete();
 	}
