@@ -32,6 +32,16 @@ class Program
 		EngineEvent.SetStage(1, 0);
 		EngineEvent.StartLoadMothead();
 
+		// ファイターを読み、カードのワザを一つ出す
+		var alice = new BattleCorePlayerInterface(0);
+		var bob = new BattleCorePlayerInterface(1);
+		Console.Write("{0}: life {1}/{2}, cards", alice.getPlayerName(), alice.getLife(), alice.getLifeMax());
+		foreach (var card in alice.getWazaCardArray()) Console.Write(" {0}({1}/{2})", card.id, card.point, card.point_max);
+		Console.WriteLine();
+		EngineEvent.PlayWaza(0, "waza_kick");
+		Console.WriteLine("{0} plays {1}: {2}'s life {3}, card 102 usable: {4}", alice.getPlayerName(), alice.getMotheadName(),
+			bob.getPlayerName(), bob.getLife(), alice.isUsableCard(1));
+
 		// 時間切れまで進める
 		int frames = 0;
 		while (Engine.Tick(1f / 60, false)) frames++;
