@@ -98,6 +98,8 @@ struct Player {
 	std::vector<std::pair<std::string, int>> history;	// 新しい順、最大 20
 	std::string key_dump;
 	int combo = 0, chain = 0, special_attack_point = 0;
+	int cpu_management_id = 0, cpu_action_set_id = 0;
+	bool cpu_input_valid = false;
 	std::vector<int> damage;
 	bool auto_recovery = false, model_visible = true;
 	std::string mot_name;
@@ -118,6 +120,13 @@ struct Player {
 	IntInfo int_info[2];
 	FloatInfo float_info[2];
 };
+
+// C# の CPU-AI テーブルと同じ並び
+struct CpuAIInfo { float distance; int counter_card_delay_min, counter_card_delay_max, counter_right_back_percent; float wall_back_distance; };
+struct CpuAIManagementData { int id, cpu_management_group_id, rest[39]; };
+struct CommandData { int id, command, waza_type, waza_card_id; };
+struct ActionData { int id, action_set_id, action_type, character_id, action_group_id, guard_cancel, having_command_id, frame_length, odds; };
+struct CpuAICharacterData { int id, character_id; float near_distance, middle_distance, far_distance; };
 
 // エンジン全体の状態。Create で丸ごと作り直す
 struct SharedBlock { unsigned char data[256]; bool locked; };
@@ -141,6 +150,12 @@ struct State {
 	int win_round_count_max = 0, special_attack_point_max = 0;
 	float wall_limit_size = 0, player_distance_limit = 0;
 	unsigned char opt[OPT_SIZE] = {};	// デバッグオプション
+	CpuAIInfo cpu_ai_info = {};
+	std::vector<CpuAIManagementData> cpu_management_db;
+	std::vector<CommandData> command_db;
+	std::vector<ActionData> action_db;
+	std::vector<CpuAICharacterData> character_db;
+	bool gles_constructed = false;
 
 	// 最後の SendEvent（テスト補助用）
 	int last_id = 0;
@@ -195,6 +210,8 @@ static void set_player_character(const SetPlayerCharacterArg* a)
 	}
 	p.x = x;
 	p.wall = wall;
+	p.cpu_management_id = a->cpu_management_group_id;
+	p.cpu_action_set_id = a->cpu_action_set_id;
 	p.buff[0].type = p.buff[0].icon = a->buff_index;
 	p.buff[1].type = p.buff[1].icon = g.stage_buff;
 }
@@ -590,6 +607,78 @@ API SCTraceInfo* BattleCorePlayerInterface_GetSCTraceInfo(int player_no, int id)
 }
 
 API void BattleCorePlayerInterface_UnresiterAllItems(int player_no) { if (Player* p = P(player_no)) p->traces.clear(); }
+
+///////////////////////////////////////////////////////////
+// CPU-AI: CPU は自分でない方のプレイヤー
+///////////////////////////////////////////////////////////
+template <class T> static void setup_table(std::vector<T>& table, const T* rows, int num) { table.assign(rows, rows + (rows && num > 0 ? num : 0)); }
+
+API void BattleCoreGameInfoInterface_CpuAI_SetupCpuAIInfo(const CpuAIInfo* info) { g.cpu_ai_info = *info; }
+API void BattleCoreGameInfoInterface_CpuAI_SetupCommandDB(const CommandData* db, int num) { setup_table(g.command_db, db, num); }
+API void BattleCoreGameInfoInterface_CpuAI_SetupActionDB(const ActionData* db, int num) { setup_table(g.action_db, db, num); }
+API void BattleCoreGameInfoInterface_CpuAI_SetupCpuAIManagementDB(const CpuAIManagementData* db, int num) { setup_table(g.cpu_management_db, db, num); }
+API void BattleCoreGameInfoInterface_CpuAI_SetupCharacterDB(const CpuAICharacterData* db, int num) { setup_table(g.character_db, db, num); }
+
+API int BattleCorePlayerInterface_ChangeAI(int player_no, int cpu_management_id, int action_set_id)
+{
+	Player* p = P(player_no);
+	if (!p) return 0;
+	p->cpu_management_id = cpu_management_id;
+	p->cpu_action_set_id = action_set_id;
+	return 1;
+}
+
+API int BattleCorePlayerInterface_SetCpuPlayerInputValid(int player_no, int is_valid)
+{
+	Player* p = P(player_no);
+	if (p) p->cpu_input_valid = is_valid != 0;
+	return p ? 1 : 0;
+}
+
+static Player* cpu() { return P(1 - my_player_no()); }
+
+static const ActionData* cpu_action()
+{
+	Player* p = cpu();
+	for (const ActionData& a : g.action_db)
+		if (p && a.action_set_id == p->cpu_action_set_id) return &a;
+	return nullptr;
+}
+
+API int BattleCorePlayerInterface_GetCurrentAIGroupId()
+{
+	Player* p = cpu();
+	for (const CpuAIManagementData& m : g.cpu_management_db)
+		if (p && m.id == p->cpu_management_id) return m.cpu_management_group_id;
+	return -1;
+}
+
+API int BattleCorePlayerInterface_GetCurrentActionGroupId() { const ActionData* a = cpu_action(); return a ? a->action_group_id : -1; }
+
+API int BattleCorePlayerInterface_GetCurrentCommandId()
+{
+	const ActionData* a = cpu_action();
+	for (const CommandData& c : g.command_db)
+		if (a && c.id == a->having_command_id) return c.command;
+	return -1;
+}
+
+API int BattleCorePlayerInterface_GetActionPlaying() { return cpu() && cpu()->cpu_input_valid && cpu_action(); }
+
+///////////////////////////////////////////////////////////
+// GLES: Construct で文字列を入れ、Destruct で消す
+///////////////////////////////////////////////////////////
+static void gles_event(int event_id)
+{
+	if (event_id == 0) g.gles_constructed = true;
+	else if (event_id == 1) g.gles_constructed = false;
+}
+
+API void* BattleCoreGameInfoInterface_GLES_RegisterEventFunc() { return (void*) gles_event; }
+API const char* BattleCoreGameInfoInterface_GLES_GetVendor() { return g.gles_constructed ? "BattleCore stand-in" : nullptr; }
+API const char* BattleCoreGameInfoInterface_GLES_GetRenderer() { return g.gles_constructed ? "stand-in renderer (draws nothing)" : nullptr; }
+API const char* BattleCoreGameInfoInterface_GLES_GetVersion() { return g.gles_constructed ? "OpenGL ES 2.0 stand-in" : nullptr; }
+API const char* BattleCoreGameInfoInterface_GLES_GetExtensions() { return g.gles_constructed ? "GL_OES_stand_in" : nullptr; }
 
 ///////////////////////////////////////////////////////////
 // SendEvent: イベント ID で振り分ける
