@@ -128,6 +128,25 @@ struct CommandData { int id, command, waza_type, waza_card_id; };
 struct ActionData { int id, action_set_id, action_type, character_id, action_group_id, guard_cancel, having_command_id, frame_length, odds; };
 struct CpuAICharacterData { int id, character_id; float near_distance, middle_distance, far_distance; };
 
+// Bluetooth: ループバックの相手が一人いるだけ
+struct PrefighterInfo { int chara_id, chara_rarity, attribute; float power, life; int level; int16_t waza_type[9]; };
+
+struct Bluetooth {
+	bool on = false, found = false, browsing = false, host_started = false;
+	bool invited = false, invitation_pending = false, connected = false, host = false, auth_cleared = false;
+	int user_check = 0, delay_frame = 0, max_reserved_frames = 0, room_index = 0, rematch = 0, error_code = 0;
+	bool error_shown = false, prefighter_pending = false, menu_fight_pending = false, rematch_pending = false;
+	std::string display_name, version, debug_string;
+	std::vector<std::vector<char>> packets;
+	std::vector<char> packet_out;
+	PrefighterInfo prefighter = {};
+	void (*on_error_dialog_shown)(int) = nullptr;
+	void (*on_invitation_received)(const char*, int) = nullptr;
+	void (*on_rematch_dialog_shown)() = nullptr;
+	void (*on_menu_fight_clicked)() = nullptr;
+	void (*on_prefighter_info_received)(PrefighterInfo) = nullptr;
+};
+
 // エンジン全体の状態。Create で丸ごと作り直す
 struct SharedBlock { unsigned char data[256]; bool locked; };
 enum { OPT_SIZE = 31, OPT_VERSION = 13, OPT_NO_DAMAGE = 11 };
@@ -156,6 +175,7 @@ struct State {
 	std::vector<ActionData> action_db;
 	std::vector<CpuAICharacterData> character_db;
 	bool gles_constructed = false;
+	Bluetooth bt;
 
 	// 最後の SendEvent（テスト補助用）
 	int last_id = 0;
@@ -681,6 +701,120 @@ API const char* BattleCoreGameInfoInterface_GLES_GetVersion() { return g.gles_co
 API const char* BattleCoreGameInfoInterface_GLES_GetExtensions() { return g.gles_constructed ? "GL_OES_stand_in" : nullptr; }
 
 ///////////////////////////////////////////////////////////
+// Bluetooth: ループバックの相手。コールバックは Update から呼ぶ
+///////////////////////////////////////////////////////////
+#define BT(name) BattleCoreGameInfoInterface_Bluetooth_##name
+
+static void bt_browse(bool host) { if (g.bt.on) { g.bt.found = g.bt.browsing = true; g.bt.host_started = host; } }
+
+API void BT(Initialize)() { g.bt.on = true; }
+API void BT(Cleanup)() { g.bt = Bluetooth(); }
+API void BT(SetDisplayName)(const char* name, int size) { g.bt.display_name.assign(name ? name : "", name && size > 0 ? size : 0); }
+API void BT(SetVersion)(const char* version) { g.bt.version = str(version); }
+API void BT(Search)() { bt_browse(g.bt.host_started); }
+API void BT(StartServer)() { bt_browse(true); }
+API void BT(StartClient)() { bt_browse(false); }
+API void BT(GetChildDeviceList)() { if (g.bt.on) g.bt.found = true; }
+API int BT(GetDeviceInfoNum)() { return g.bt.found ? 1 : 0; }
+API int BT(StopBrowsing)() { int was = g.bt.browsing; g.bt.browsing = false; return was; }
+
+API const char* BT(GetDeviceInfo)(int index, int* size)
+{
+	bool ok = g.bt.found && index == 0;
+	*size = ok ? (int) g.bt.display_name.size() : 0;
+	return ok ? g.bt.display_name.data() : nullptr;
+}
+
+API void BT(SendInvitationToChild)(int index) { if (g.bt.found && index == 0) g.bt.invited = g.bt.invitation_pending = true; }
+API void BT(AcceptInvitation)()
+{
+	if (!g.bt.invited) return;
+	g.bt.invited = g.bt.invitation_pending = false;
+	g.bt.connected = true;
+	g.bt.host = g.bt.host_started;
+}
+API void BT(DenayInvitation)() { g.bt.invited = g.bt.invitation_pending = false; }
+API void BT(Cancel)() { g.bt.invited = g.bt.invitation_pending = g.bt.browsing = false; }
+API void BT(Disconnect)() { g.bt.connected = g.bt.auth_cleared = false; }
+API int BT(IsConnected)() { return g.bt.connected; }
+API int BT(IsHost)() { return g.bt.connected && g.bt.host; }
+API int BT(CheckAuth)() { if (g.bt.connected) g.bt.auth_cleared = true; return g.bt.auth_cleared; }
+API int BT(IsAuthCleared)() { return g.bt.auth_cleared; }
+API int BT(IsServerAuthCleared)() { return g.bt.auth_cleared; }
+API void BT(SendUserCheckPacket)() { g.bt.user_check = 1; }
+API int BT(CheckUser)() { return g.bt.user_check; }
+API void BT(ResetUserCheck)() { g.bt.user_check = 0; }
+
+// つながっていなければ次の Update でエラー 1
+API void BT(SendPacket)(const char* buffer, int size)
+{
+	if (g.bt.connected) g.bt.packets.emplace_back(buffer, buffer + (size > 0 ? size : 0));
+	else g.bt.error_code = 1;
+}
+
+API const char* BT(GetPacket)(int* result, int* size)
+{
+	*result = *size = 0;
+	if (g.bt.packets.empty()) return nullptr;
+	g.bt.packet_out = g.bt.packets.front();
+	g.bt.packets.erase(g.bt.packets.begin());
+	*result = 1;
+	*size = (int) g.bt.packet_out.size();
+	return g.bt.packet_out.data();
+}
+
+API void BT(SetDelayFrame)(int value) { g.bt.delay_frame = value; }
+API void BT(SetMaxReservedFrames)(int value) { g.bt.max_reserved_frames = value; }
+API void BT(SetRoomIndex)(int index) { g.bt.room_index = index; }
+API int BT(GetStageId)() { return g.stage_no; }
+
+API const char* BT(GetDebugString)(int index, int* size)
+{
+	static const char* const names[3] = {"delay_frame=", "max_reserved_frames=", "room_index="};
+	int values[3] = {g.bt.delay_frame, g.bt.max_reserved_frames, g.bt.room_index};
+	*size = 0;
+	if (index < 0 || index >= 3) return nullptr;
+	g.bt.debug_string = names[index] + std::to_string(values[index]);
+	*size = (int) g.bt.debug_string.size();
+	return g.bt.debug_string.data();
+}
+
+API void BattleCoreGameInfoInterface_SendPrefighterInfo(int chara_id, int rarity, int attribute, float power, float life, int level, const int* card_type)
+{
+	PrefighterInfo& f = g.bt.prefighter;
+	f = PrefighterInfo{chara_id, rarity, attribute, power, life, level, {}};
+	for (int i = 0; i < 9 && card_type; i++) f.waza_type[i] = (int16_t) card_type[i];
+	g.bt.prefighter_pending = true;
+}
+
+API void BT(SendMenuFightClickPacket)(int mode) { g.bt.menu_fight_pending = true; }
+API void BT(SendRematch)(int mode) { g.bt.rematch = mode; g.bt.rematch_pending = true; }
+API int BT(IsRematch)() { return g.bt.rematch; }
+API void BT(OnRematchEndClicked)() { g.bt.rematch = 0; }
+API void BT(OnErrorDialogClicked)() { g.bt.error_code = 0; g.bt.error_shown = false; }
+
+#define SET_DELEGATE(name, field) \
+	API void BattleCoreGameInfoInterface_SetDelegate_##name(decltype(Bluetooth::field) func) { g.bt.field = func; }
+SET_DELEGATE(OnErrorDialogShown, on_error_dialog_shown)
+SET_DELEGATE(OnInvitationReceived, on_invitation_received)
+SET_DELEGATE(OnRematchDialogShownDelegate, on_rematch_dialog_shown)
+SET_DELEGATE(OnMenuFightClickedDelegate, on_menu_fight_clicked)
+SET_DELEGATE(OnPrefighterInfoReceivedDelegate, on_prefighter_info_received)
+
+// 待っている知らせを一度ずつコールバックに渡す
+API void BT(Update)()
+{
+	Bluetooth& b = g.bt;
+	if (b.invitation_pending && b.on_invitation_received) b.on_invitation_received(b.display_name.data(), (int) b.display_name.size());
+	if (b.error_code && !b.error_shown && b.on_error_dialog_shown) b.on_error_dialog_shown(b.error_code);
+	if (b.prefighter_pending && b.on_prefighter_info_received) b.on_prefighter_info_received(b.prefighter);
+	if (b.menu_fight_pending && b.on_menu_fight_clicked) b.on_menu_fight_clicked();
+	if (b.rematch_pending && b.on_rematch_dialog_shown) b.on_rematch_dialog_shown();
+	b.invitation_pending = b.prefighter_pending = b.menu_fight_pending = b.rematch_pending = false;
+	b.error_shown = b.error_code != 0;
+}
+
+///////////////////////////////////////////////////////////
 // SendEvent: イベント ID で振り分ける
 ///////////////////////////////////////////////////////////
 enum EventType {
@@ -813,7 +947,8 @@ API void BattleCoreEngineSendEvent(int event_id, void* data, unsigned data_size)
 	}
 }
 
-static int my_player_no() { return 0; }
+// Bluetooth でクライアントとしてつながっている間は 1
+static int my_player_no() { return g.bt.connected && !g.bt.host ? 1 : 0; }
 
 // テスト補助: 最後のイベントの ID、サイズ、データのコピー（サイズ 0 ならポインタ値）
 API void BattleCoreStub_GetLastEvent(int* id, void** data, unsigned* size)
