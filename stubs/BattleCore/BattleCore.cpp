@@ -114,7 +114,6 @@ struct Player {
 	std::vector<const char*> names;
 	Mat mat[3];
 	Xform xform[3];
-	PlayerInfo info;
 	FlagInfo flag_info[2];
 	ModeInfo mode_info[3];
 	IntInfo int_info[2];
