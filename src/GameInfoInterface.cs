@@ -82,10 +82,6 @@ namespace ZalviDor.BattleCore
 			info.animation_frame_max = i_info.animation_frame_max;
 		}
 
-		/// <summary>
-		/// Field order and types must match the native struct exactly: a pointer, then two 32-bit
-		/// floats. Reordering or retyping a field shifts every later field in the copy.
-		/// </summary>
 		// カメラアニメーション情報
 		public struct AnimationCameraInfo
 		{
@@ -94,6 +90,10 @@ namespace ZalviDor.BattleCore
 			public float animation_frame_max;
 		}
 
+		/// <summary>
+		/// Field order and types must match the native struct exactly: a pointer, then two 32-bit
+		/// floats. Reordering or retyping a field shifts every later field in the copy.
+		/// </summary>
 		[StructLayout(LayoutKind.Sequential)]
 		public struct AnimationCameraInfo_internal
 		{
