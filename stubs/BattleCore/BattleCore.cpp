@@ -184,8 +184,10 @@ struct State {
 
 static State g;
 
+static bool valid(int no) { return no == 0 || no == 1; }
 // 記録のあるプレイヤーだけを返す
-static Player* P(int no) { return (no == 0 || no == 1) && g.pl[no].set ? &g.pl[no] : nullptr; }
+static Player* P(int no) { return valid(no) && g.pl[no].set ? &g.pl[no] : nullptr; }
+static bool rage(const Player* p) { return p->rec.life <= p->rec.life_max / 2; }
 static int my_player_no();
 
 static void end_round(int winner)
@@ -212,7 +214,7 @@ static void move_player(int no, float x)
 
 static void set_player_character(const SetPlayerCharacterArg* a)
 {
-	if (a->player_no != 0 && a->player_no != 1) return;
+	if (!valid(a->player_no)) return;
 	Player& p = g.pl[a->player_no];
 	float x = p.x, wall = p.wall;
 	p = Player();
@@ -382,7 +384,7 @@ API void BattleCoreGameInfoInterface_getAnimationCameraInfo(AnimationCameraInfo*
 API void BattleCoreGameInfoInterface_getAndResetAnimationCameraTranslate(int player_no, Vec* outbuf)
 {
 	*outbuf = Vec{};
-	if (player_no != 0 && player_no != 1) return;
+	if (!valid(player_no)) return;
 	*outbuf = g.pl[player_no].cam_move;
 	g.pl[player_no].cam_move = Vec{};
 }
@@ -409,7 +411,7 @@ PLAYER_GET(int, GetSpecialAttackPointMax, g.special_attack_point_max, 0)
 PLAYER_GET(int, GetComboNum, p->combo, 0)
 PLAYER_GET(int, GetChainNum, p->chain, 0)
 PLAYER_GET(int, GetWazaRushNum, 0, 0)
-PLAYER_GET(int, IsRage, p->rec.life <= p->rec.life_max / 2, 0)
+PLAYER_GET(int, IsRage, rage(p), 0)
 PLAYER_GET(float, GetEnemyDistance, std::fabs(g.pl[0].x - g.pl[1].x), 0)
 PLAYER_GET(float, GetWallDistance, p->wall, 0)
 PLAYER_GET(float, GetWallLimitSize, g.wall_limit_size, 0)
@@ -506,7 +508,7 @@ API unsigned char* BattleCorePlayerInterface_GetFlagArray(int player_no, int* nu
 	Player* p = P(player_no);
 	*num = p ? 4 : 0;
 	if (!p) return nullptr;
-	unsigned char f[4] = {g.opt[OPT_NO_DAMAGE], p->auto_recovery, p->model_visible, p->rec.life <= p->rec.life_max / 2};
+	unsigned char f[4] = {g.opt[OPT_NO_DAMAGE], p->auto_recovery, p->model_visible, rage(p)};
 	memcpy(p->flags, f, 4);
 	return p->flags;
 }
@@ -936,7 +938,7 @@ API void BattleCoreEngineSendEvent(int event_id, void* data, unsigned data_size)
 	}
 	case SetPosition: {
 		SetPositionArg* a = (SetPositionArg*) data;
-		if (a->player_no != 0 && a->player_no != 1) break;
+		if (!valid(a->player_no)) break;
 		g.pl[a->player_no].wall = a->distance_wall;
 		move_player(0, -a->distance_chara / 2);
 		move_player(1, a->distance_chara / 2);
