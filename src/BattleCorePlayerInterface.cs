@@ -388,9 +388,9 @@ namespace ZalviDor.BattleCore
 
 		public WazaCardInfo getWazaCardInfo(int index)
 		{
-			if (m_waza_card_info == null)
+			var num = GetWazaCardNum_cpp(m_player_no);
+			if (m_waza_card_info == null || m_waza_card_info.Length != num)
 			{
-				var num = GetWazaCardNum_cpp(m_player_no);
 				if (num > 0)
 				{
 					m_waza_card_info = new WazaCardInfo[num];
@@ -816,7 +816,8 @@ namespace ZalviDor.BattleCore
 					}
 				}
 
-				if (info.flag_info == null || info.flag_info.Length != src.flag_info_num)
+				if (info.flag_info == null || info.flag_info.Length != src.flag_info_num || info.mode_info?.Length != src.mode_info_num
+					|| info.int_info?.Length != src.int_info_num || info.float_info?.Length != src.float_info_num)
 				{
 					info.flag_info = new PlayerInfo.FlagInfo[src.flag_info_num];
 					info.mode_info = new PlayerInfo.ModeInfo[src.mode_info_num];

@@ -102,7 +102,9 @@ namespace ZalviDor.BattleCore.Tests
 		[Fact]
 		public void DeckOfMoreThanNineCardsArrivesAsNine()
 		{
-			Engine.Create();
+			// 三枚のデッキを読んだ同じインタフェースで、次のデッキを読む
+			Stub.Battle();
+			Assert.Equal(103u, p1.getWazaCardInfo(2).id);
 			var arg = new EngineEvent.SetPlayerCharacterArg { player_no = 1 };
 			arg.card_info = Enumerable.Range(101, 11).Select(i => new EngineEvent.DeckCardInfo { card_id = (uint)i }).ToArray();
 			EngineEvent.SetPlayerCharacter(ref arg);
@@ -159,6 +161,11 @@ namespace ZalviDor.BattleCore.Tests
 			Assert.Same(flags, info.flag_info);
 			Assert.True(info.flag_info[0].value);
 			Assert.Equal("no_damage", info.flag_info[0].name);
+
+			// 前回と数の違う配列は作り直す
+			info.mode_info = new BattleCorePlayerInterface.PlayerInfo.ModeInfo[1];
+			Assert.True(p1.getPlayerInfo(ref info));
+			Assert.Equal("additional_settings", info.mode_info[2].name);
 		}
 
 		[Fact]
