@@ -140,8 +140,7 @@ namespace ZalviDor.BattleCore
 		{
 			SetNoDamageArg param;
 			param.mode = mode;
-			void* temp = &param;
-			Engine.SendEvent(Type.SetNoDamage, new IntPtr(temp), (uint)sizeof(SetNoDamageArg));
+			Engine.SendEvent(Type.SetNoDamage, new IntPtr(&param), (uint)sizeof(SetNoDamageArg));
 		}
 
 		private struct SetGameEnvArg
@@ -159,8 +158,7 @@ namespace ZalviDor.BattleCore
 			param.battle_time = battle_time;
 			param.main_rule = (int)main_rule;
 			param.sub_rule = (uint)sub_rule;
-			void* temp = &param;
-			Engine.SendEvent(Type.SetGameEnv, new IntPtr(temp), (uint)sizeof(SetGameEnvArg));
+			Engine.SendEvent(Type.SetGameEnv, new IntPtr(&param), (uint)sizeof(SetGameEnvArg));
 		}
 
 		private struct SetStageArg
@@ -174,8 +172,7 @@ namespace ZalviDor.BattleCore
 			SetStageArg param;
 			param.stage_no = stage_no;
 			param.buff_index = buff_index;
-			void* temp = &param;
-			Engine.SendEvent(Type.SetStage, new IntPtr(temp), (uint)sizeof(SetStageArg));
+			Engine.SendEvent(Type.SetStage, new IntPtr(&param), (uint)sizeof(SetStageArg));
 		}
 
 		private struct PlayWazaArg
@@ -212,8 +209,7 @@ namespace ZalviDor.BattleCore
 			ShowModelForViewerArg param;
 			param.player_no = player_no;
 			param.is_show = is_show ? 1 : 0;
-			void* temp = (void*)&param;
-			Engine.SendEvent(Type.ShowModelForViewer, (IntPtr)temp, (uint)sizeof(ShowModelForViewerArg));
+			Engine.SendEvent(Type.ShowModelForViewer, new IntPtr(&param), (uint)sizeof(ShowModelForViewerArg));
 		}
 
 		public static void ApplyGameParam(String param_data)
@@ -229,8 +225,7 @@ namespace ZalviDor.BattleCore
 			{
 				param.ptr = new IntPtr(data);
 				param.length = param_data.Length;
-				void* temp = &param;
-				Engine.SendEvent(Type.ApplyGameParam, new IntPtr(temp), (uint)sizeof(ApplyGameParamArg));
+				Engine.SendEvent(Type.ApplyGameParam, new IntPtr(&param), (uint)sizeof(ApplyGameParamArg));
 			}
 		}
 
@@ -262,8 +257,7 @@ namespace ZalviDor.BattleCore
 			SetCardDealModeArg param;
 			param.player_no = player_no;
 			param.mode = mode;
-			void* temp = &param;
-			Engine.SendEvent(Type.SetCardDealMode, new IntPtr(temp), (uint)sizeof(SetCardDealModeArg));
+			Engine.SendEvent(Type.SetCardDealMode, new IntPtr(&param), (uint)sizeof(SetCardDealModeArg));
 		}
 
 		private struct DealCardArg
@@ -279,8 +273,7 @@ namespace ZalviDor.BattleCore
 			param.player_no = player_no;
 			param.card_id = card_id;
 			param.is_full = is_full ? 1 : 0;
-			void* temp = &param;
-			Engine.SendEvent(Type.DealCard, new IntPtr(temp), (uint)sizeof(DealCardArg));
+			Engine.SendEvent(Type.DealCard, new IntPtr(&param), (uint)sizeof(DealCardArg));
 		}
 
 		private struct SetAutoRecoveryLifeModeArg
@@ -294,8 +287,7 @@ namespace ZalviDor.BattleCore
 			SetAutoRecoveryLifeModeArg param;
 			param.player_no = player_no;
 			param.sw = enable ? 1 : 0;
-			void* temp = &param;
-			Engine.SendEvent(Type.SetAutoRecoveryLifeMode, new IntPtr(temp), (uint)sizeof(SetAutoRecoveryLifeModeArg));
+			Engine.SendEvent(Type.SetAutoRecoveryLifeMode, new IntPtr(&param), (uint)sizeof(SetAutoRecoveryLifeModeArg));
 		}
 
 		private struct PlayMotheadArg
@@ -389,12 +381,9 @@ namespace ZalviDor.BattleCore
 			// before writing.
 			param.outbuf_size = (uint)Marshal.SizeOf(typeof(DebugOptionData));
 			param.outbuf_version = (int)DebugOptionData.VERSION.NO;
-			DebugOptionData* temp = &r;
-			param.outbuf = new IntPtr(temp);
+			param.outbuf = new IntPtr(&r);
 
-			GetDebugOptionDataArg* ptr = &param;
-
-			Engine.SendEvent(Type.GetDebugOption, new IntPtr(ptr), (uint)Marshal.SizeOf(typeof(GetDebugOptionDataArg)));
+			Engine.SendEvent(Type.GetDebugOption, new IntPtr(&param), (uint)Marshal.SizeOf(typeof(GetDebugOptionDataArg)));
 			return r;
 		}
 
@@ -415,9 +404,7 @@ namespace ZalviDor.BattleCore
 			param.outbuf_version = (int)DebugOptionData.VERSION.NO;
 			param.data = data;
 
-			SetDebugOptionDataArg* ptr = &param;
-
-			Engine.SendEvent(Type.SetDebugOption, new IntPtr(ptr), (uint)Marshal.SizeOf(param));
+			Engine.SendEvent(Type.SetDebugOption, new IntPtr(&param), (uint)Marshal.SizeOf(param));
 		}
 
 		[StructLayout(LayoutKind.Sequential)]
@@ -443,9 +430,7 @@ namespace ZalviDor.BattleCore
 			param.param0 = player_no_bit;
 			param.param1 = 0;
 
-			RequestReloadArg* ptr = &param;
-
-			Engine.SendEvent(Type.RequestReload, new IntPtr(ptr), (uint)Marshal.SizeOf(param));
+			Engine.SendEvent(Type.RequestReload, new IntPtr(&param), (uint)Marshal.SizeOf(param));
 		}
 
 		public static unsafe void RequestReloadGameParameter()
@@ -455,9 +440,7 @@ namespace ZalviDor.BattleCore
 			param.param0 = 0;
 			param.param1 = 0;
 
-			RequestReloadArg* ptr = &param;
-
-			Engine.SendEvent(Type.RequestReload, new IntPtr(ptr), (uint)Marshal.SizeOf(param));
+			Engine.SendEvent(Type.RequestReload, new IntPtr(&param), (uint)Marshal.SizeOf(param));
 		}
 
 		public static unsafe void RequestReloadEventlist()
@@ -467,9 +450,7 @@ namespace ZalviDor.BattleCore
 			param.param0 = 0;
 			param.param1 = 0;
 
-			RequestReloadArg* ptr = &param;
-
-			Engine.SendEvent(Type.RequestReload, new IntPtr(ptr), (uint)Marshal.SizeOf(param));
+			Engine.SendEvent(Type.RequestReload, new IntPtr(&param), (uint)Marshal.SizeOf(param));
 		}
 
 		/// <summary>
@@ -544,9 +525,7 @@ namespace ZalviDor.BattleCore
 			param.distance_wall = distance_wall;
 			param.distance_chara = distance_chara;
 
-			SetPositionArg* ptr = &param;
-
-			Engine.SendEvent(Type.SetPosition, new IntPtr(ptr), (uint)Marshal.SizeOf(param));
+			Engine.SendEvent(Type.SetPosition, new IntPtr(&param), (uint)Marshal.SizeOf(param));
 		}
 
 		[StructLayout(LayoutKind.Sequential)]
