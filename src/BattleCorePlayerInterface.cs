@@ -718,8 +718,8 @@ namespace ZalviDor.BattleCore
 				info.bright = src->bright;
 				info.vertex.Clear();
 				info.frame_speed.Clear();
-				Vector* vP = (Vector*)((IntPtr)src->vertex).ToPointer();
-				float* fP = (float*)((IntPtr)src->frame_speed).ToPointer();
+				Vector* vP = (Vector*)src->vertex.ToPointer();
+				float* fP = (float*)src->frame_speed.ToPointer();
 				for (var i = 0; i < src->vert_num / 2; ++i)
 				{
 					info.vertex.Add(*vP++);
@@ -828,8 +828,8 @@ namespace ZalviDor.BattleCore
 				{
 					unsafe
 					{
-						PlayerInfo_internal.FlagInfo* src2ptr = (PlayerInfo_internal.FlagInfo*)((IntPtr)src.flag_info).ToPointer();
-						if ((IntPtr)src2ptr != IntPtr.Zero)
+						PlayerInfo_internal.FlagInfo* src2ptr = (PlayerInfo_internal.FlagInfo*)src.flag_info.ToPointer();
+						if (src2ptr != null)
 						{
 							for (var i = 0; i < src.flag_info_num; ++i, ++src2ptr)
 							{
@@ -846,8 +846,8 @@ namespace ZalviDor.BattleCore
 				{
 					unsafe
 					{
-						PlayerInfo_internal.ModeInfo* src2ptr = (PlayerInfo_internal.ModeInfo*)((IntPtr)src.mode_info).ToPointer();
-						if ((IntPtr)src2ptr != IntPtr.Zero)
+						PlayerInfo_internal.ModeInfo* src2ptr = (PlayerInfo_internal.ModeInfo*)src.mode_info.ToPointer();
+						if (src2ptr != null)
 						{
 							for (var i = 0; i < src.mode_info_num; ++i, ++src2ptr)
 							{
@@ -864,8 +864,8 @@ namespace ZalviDor.BattleCore
 				{
 					unsafe
 					{
-						PlayerInfo_internal.IntInfo* src2ptr = (PlayerInfo_internal.IntInfo*)((IntPtr)src.int_info).ToPointer();
-						if ((IntPtr)src2ptr != IntPtr.Zero)
+						PlayerInfo_internal.IntInfo* src2ptr = (PlayerInfo_internal.IntInfo*)src.int_info.ToPointer();
+						if (src2ptr != null)
 						{
 							for (var i = 0; i < src.int_info_num; ++i, ++src2ptr)
 							{
@@ -882,8 +882,8 @@ namespace ZalviDor.BattleCore
 				{
 					unsafe
 					{
-						PlayerInfo_internal.FloatInfo* src2ptr = (PlayerInfo_internal.FloatInfo*)((IntPtr)src.float_info).ToPointer();
-						if ((IntPtr)src2ptr != IntPtr.Zero)
+						PlayerInfo_internal.FloatInfo* src2ptr = (PlayerInfo_internal.FloatInfo*)src.float_info.ToPointer();
+						if (src2ptr != null)
 						{
 							for (var i = 0; i < src.float_info_num; ++i, ++src2ptr)
 							{
