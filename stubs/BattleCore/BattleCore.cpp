@@ -1,6 +1,6 @@
 // BattleCore のスタンドイン（代用品）。本物のネイティブバトルエンジンではない。
 // src/ の DllImport が名指すエントリポイントだけを extern "C" で出し、送られた値を保持して
-// 対応するゲッターで返す。ルールは ../shared/STANDIN.md に書かれたものだけ。
+// 対応するゲッターで返す。ルールは単純なものだけで、本物の戦闘計算はしない。
 // テスト補助として BattleCoreStub_GetLastEvent を一つだけ追加で出す。
 #include <cmath>
 #include <cstdint>

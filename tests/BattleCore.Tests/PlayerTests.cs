@@ -118,7 +118,7 @@ namespace ZalviDor.BattleCore.Tests
 			Stub.Battle();
 			EngineEvent.SetStage(3, 7);
 			Assert.Equal(9, (int)p0.getBuffInfo(0).type);
-			Assert.Equal(7, (int)p1.getBuffInfo(1).icon);
+			Assert.Equal(7, p1.getBuffInfo(1).icon);
 			Assert.Equal(0, (int)p1.getBuffInfo(3).type);
 			Assert.Null(p1.getBuffInfo(4));
 			Assert.Null(p1.getBuffInfo(-1));
